@@ -93,7 +93,7 @@ namespace ELLEDEX.SaveLoad
         public void SaveProgressionData(string _strKey, object _data)
         {
             (_data as ICustomSerializationCallbackReceiver)?.OnBeforeCustomSerialize();
-            m_progressionData[_strKey] = _data == null ? JValue.CreateNull() : JToken.FromObject(_data, s_serializer);
+            m_progressionData[_strKey] = JToken.FromObject(_data, s_serializer);
         }
 
         public void SaveProgressionToStorage()
