@@ -197,6 +197,7 @@ namespace ELLEDEX.StatTrackingSystem.Tests
             StatTrackingData copyData = new(statTracker.LifeTimeStats);
             statTracker.ModifyStat(statSO, 1);
             Assert.Equal(1, copyData.iGetStatValue(statSO));
+            Assert.Empty(copyData.liEarnedMedalTiers);
             copyData.Dispose();
             Assert.Null(copyData.m_hashUniqueArtifactsFound);
 

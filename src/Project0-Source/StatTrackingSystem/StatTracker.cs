@@ -84,6 +84,11 @@ namespace ELLEDEX.StatTrackingSystem
             DisposeLifetimeStats();
             OnLifetimeStatsLoaded = null;
             OnLifetimeStatsDisposed = null;
+
+            if (m_loadStatsHandle.IsValid())
+            {
+                Addressables.Release(m_loadStatsHandle);
+            }
         }
         
         #endregion
@@ -148,11 +153,6 @@ namespace ELLEDEX.StatTrackingSystem
 
             m_liLoadedStats?.Clear();
             m_liLoadedStats = null;
-
-            if (m_loadStatsHandle.IsValid())
-            {
-                Addressables.Release(m_loadStatsHandle);
-            }
         }
 
         public void DisposeLifetimeStats()

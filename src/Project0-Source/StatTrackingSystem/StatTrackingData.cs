@@ -73,6 +73,7 @@ namespace ELLEDEX.StatTrackingSystem
 
             m_hashUniqueArtifactsFound = new HashSet<string>(_copy.m_hashUniqueArtifactsFound);
             m_hashUniqueDefeatSpells = new HashSet<string>(_copy.m_hashUniqueDefeatSpells);
+            liEarnedMedalTiers = new List<MedalTierData>(_copy.liEarnedMedalTiers);
         }
 
         #endregion
