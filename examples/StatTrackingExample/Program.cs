@@ -1,4 +1,4 @@
-// The start: a console program that plays Unity's part (and the game's calls into the tracker) for one run.
+// A console program that plays Unity's part (and the game's calls into the tracker) for one run.
 // Usage: dotnet run --project examples/StatTrackingExample -- [NAME=AMOUNT ...]; the save folder is UNITY_PERSISTENT_DATA_PATH.
 using System;
 using System.Collections.Generic;

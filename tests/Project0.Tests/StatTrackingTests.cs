@@ -8,10 +8,10 @@ using Xunit;
 
 namespace ELLEDEX.StatTrackingSystem.Tests
 {
-    public class JobTests : SceneTest
+    public class StatTrackingTests : SceneTest
     {
         [Fact]
-        public void J1_StartUp_LoadsLabelledStatsByGuid()
+        public void StartUp_LoadsLabelledStatsByGuid()
         {
             GameplayStat_SO statSO = CreateStat();
             StatTracker statTracker = LoadScene(false);
@@ -22,7 +22,7 @@ namespace ELLEDEX.StatTrackingSystem.Tests
         }
 
         [Fact]
-        public void J2_EnteringIngame_LoadsLifetimeStatsAndDropsUnknownKeys()
+        public void EnteringIngame_LoadsLifetimeStatsAndDropsUnknownKeys()
         {
             GameplayStat_SO statSO = CreateStat();
             GameplayStat_SO unknownSO = CreateStat(_bRegister: false);
@@ -44,7 +44,7 @@ namespace ELLEDEX.StatTrackingSystem.Tests
         }
 
         [Fact]
-        public void J3_TrackingARun_RaisesEachEvent()
+        public void TrackingARun_RaisesEachEvent()
         {
             GameplayStat_SO statSO = CreateStat();
             StatTracker statTracker = LoadScene();
@@ -66,7 +66,7 @@ namespace ELLEDEX.StatTrackingSystem.Tests
         }
 
         [Fact]
-        public void J4_FinishingARun_MergesAndSavesOrDrops()
+        public void FinishingARun_MergesAndSavesOrDrops()
         {
             GameplayStat_SO statSO = CreateStat();
             StatTracker statTracker = LoadScene();
@@ -92,7 +92,7 @@ namespace ELLEDEX.StatTrackingSystem.Tests
         }
 
         [Fact]
-        public void J5_StatsOutsideARun_ChangeLifetimeStats()
+        public void StatsOutsideARun_ChangeLifetimeStats()
         {
             GameplayStat_SO statSO = CreateStat();
             StatTracker statTracker = LoadScene();
@@ -103,7 +103,7 @@ namespace ELLEDEX.StatTrackingSystem.Tests
         }
 
         [Fact]
-        public void J6_SavingTheGame_AddsPlaytimeSinceLastSaveAndRoundTrips()
+        public void SavingTheGame_AddsPlaytimeSinceLastSaveAndRoundTrips()
         {
             GameplayStat_SO statSO = CreateStat(GameplayStat_SO.AddBehavior.ReplaceIfLower);
             StatTracker statTracker = LoadScene();
@@ -127,7 +127,7 @@ namespace ELLEDEX.StatTrackingSystem.Tests
         }
 
         [Fact]
-        public void J7_GameClocks_StartOnAwakeAndClearOnDestroy()
+        public void GameClocks_StartOnAwakeAndClearOnDestroy()
         {
             LoadScene(false);
 
@@ -141,7 +141,7 @@ namespace ELLEDEX.StatTrackingSystem.Tests
         }
 
         [Fact]
-        public void J8_MedalTiers_HighestTierReached()
+        public void MedalTiers_HighestTierReached()
         {
             GameplayStat_SO statSO = CreateStat();
             MedalBase_SO medalSO = CreateMedal<MedalBase_SO>(("m_checkStatSO", statSO));
@@ -155,7 +155,7 @@ namespace ELLEDEX.StatTrackingSystem.Tests
         }
 
         [Fact]
-        public void J9_EarnedMedals_CountSortAndScore()
+        public void EarnedMedals_CountSortAndScore()
         {
             MedalBase_SO medalSO = CreateMedal<MedalBase_SO>();
             LocalizationSettings.SelectedLocaleStrings[("Medals", "Tier3")] = "Gold";
@@ -175,7 +175,7 @@ namespace ELLEDEX.StatTrackingSystem.Tests
         }
 
         [Fact]
-        public void J10_StatGroups_HighestLifetimeStat()
+        public void StatGroups_HighestLifetimeStat()
         {
             GameplayStat_SO lowSO = CreateStat(), highSO = CreateStat(), zeroSO = CreateStat();
             GameplayStatGroup_SO groupSO = UnityHost.Create<GameplayStatGroup_SO>(("m_arGameplayStats", new[] { lowSO, zeroSO, highSO }));
@@ -189,7 +189,7 @@ namespace ELLEDEX.StatTrackingSystem.Tests
         }
 
         [Fact]
-        public void J11_CopiesAndTeardown()
+        public void CopiesAndTeardown()
         {
             GameplayStat_SO statSO = CreateStat();
             StatTracker statTracker = LoadScene();
